@@ -1,0 +1,13 @@
+using Riok.Mapperly.Abstractions;
+using Ixtetor.CmsKit.Admin.Faqs;
+using Ixtetor.Vcp.Mapperly;
+
+namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
+
+[Mapper]
+[MapExtraProperties]
+public partial class FaqSectionDtoToUpdateFaqSectionDtoMapper
+        : MapperBase<FaqSectionDto, UpdateFaqSectionDto>
+{
+
+}
