@@ -8,5 +8,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class BlogDtoToUpdateBlogDtoMapper
         : MapperBase<BlogDto, UpdateBlogDto>
 {
-
+    public override partial UpdateBlogDto Map(BlogDto source);
 }

@@ -8,5 +8,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class BlogPostDtoToUpdateBlogDtoMapper
         : MapperBase<BlogPostDto, UpdateBlogPostDto>
 {
-
+    public override partial UpdateBlogPostDto Map(BlogPostDto source);
 }

@@ -9,6 +9,8 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class CommentWithAuthorDtoToCommentWithAuthorViewModelMapper
     : MapperBase<CommentWithAuthorDto, CommentWithAuthorViewModel>
 {
+    public override partial CommentWithAuthorViewModel Map(CommentWithAuthorDto source);
+
     /// <summary>
     /// Runs after the generated mapping; the author name is not copied by the generated code, so it
     /// is filled in here.

@@ -9,5 +9,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class FaqQuestionDtoToUpdateFaqQuestionDtoMapper
         : MapperBase<FaqQuestionDto, UpdateFaqQuestionDto>
 {
-
+    public override partial UpdateFaqQuestionDto Map(FaqQuestionDto source);
 }

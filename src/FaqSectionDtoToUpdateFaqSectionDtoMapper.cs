@@ -9,5 +9,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class FaqSectionDtoToUpdateFaqSectionDtoMapper
         : MapperBase<FaqSectionDto, UpdateFaqSectionDto>
 {
-
+    public override partial UpdateFaqSectionDto Map(FaqSectionDto source);
 }

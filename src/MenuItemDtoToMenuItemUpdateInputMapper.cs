@@ -9,5 +9,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class MenuItemDtoToMenuItemUpdateInputMapper
         : MapperBase<MenuItemDto, MenuItemUpdateInput>
 {
-
+    public override partial MenuItemUpdateInput Map(MenuItemDto source);
 }

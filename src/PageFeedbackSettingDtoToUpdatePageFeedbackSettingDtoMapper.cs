@@ -8,5 +8,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class PageFeedbackSettingDtoToUpdatePageFeedbackSettingDtoMapper
         : MapperBase<PageFeedbackSettingDto, UpdatePageFeedbackSettingDto>
 {
-
+    public override partial UpdatePageFeedbackSettingDto Map(PageFeedbackSettingDto source);
 }

@@ -8,5 +8,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class PollWithDetailsDtoToUpdatePollDtoMapper
         : MapperBase<PollWithDetailsDto, UpdatePollDto>
 {
-
+    public override partial UpdatePollDto Map(PollWithDetailsDto source);
 }

@@ -8,5 +8,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class ShortenedUrlDtoToUpdateShortenedUrlDtoMapper
         : MapperBase<ShortenedUrlDto, UpdateShortenedUrlDto>
 {
-
+    public override partial UpdateShortenedUrlDto Map(ShortenedUrlDto source);
 }

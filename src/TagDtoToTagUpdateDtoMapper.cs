@@ -9,5 +9,5 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 public partial class TagDtoToTagUpdateDtoMapper
         : MapperBase<TagDto, TagUpdateDto>
 {
-
+    public override partial TagUpdateDto Map(TagDto source);
 }

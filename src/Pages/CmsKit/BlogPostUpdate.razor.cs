@@ -104,7 +104,7 @@ public partial class BlogPostUpdate
             // loaded.
             if (_form != null)
             {
-                await _form.ValidateAsync();
+                await _form.Validate();
                 if (!_form.IsValid)
                 {
                     return;

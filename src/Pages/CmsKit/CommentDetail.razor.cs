@@ -8,7 +8,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using Ixtetor.CmsKit.Admin.Comments;
-using static Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit.CommentManagement;
+using Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit.CommentManagement;
 
 namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit
 {

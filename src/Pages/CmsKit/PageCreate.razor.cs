@@ -48,7 +48,7 @@ public class PageCreate : CmsKitProMudBlazorComponentBase
             // client-side validation runs and the create call proceeds directly.
             if (_form is not null)
             {
-                await _form.ValidateAsync();
+                await _form.Validate();
                 // Stops here on invalid input so an empty title or slug never reaches the service.
                 if (!_form.IsValid)
                 {

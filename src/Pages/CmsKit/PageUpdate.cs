@@ -80,8 +80,8 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit
             {
                 if (_form != null)
                 {
-                    await _form.ValidateAsync();
-                    // ValidateAsync runs the Required checks on Title and Slug; a blank field
+                    await _form.Validate();
+                    // Validate runs the Required checks on Title and Slug; a blank field
                     // stops the save here and the form shows RequiredError instead.
                     if (!_form.IsValid)
                     {

@@ -12,7 +12,6 @@ using Ixtetor.CmsKit.Admin.Tags;
 using Ixtetor.CmsKit.Localization;
 using Ixtetor.CmsKit.Tags;
 using Ixtetor.Vcp.MudBlazorUI;
-using Ixtetor.Vcp.UI;
 
 namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit;
 

@@ -8,8 +8,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Ixtetor.CmsKit.Admin.UrlShorting;
 using Ixtetor.CmsKit.Public.UrlShorting;
-using Ixtetor.Galralin.AspNetCore.Components.Web.Theming.MudBlazor.Layout;
-using PageHeader = Ixtetor.Galralin.AspNetCore.Components.Web.Theming.MudBlazor.Layout.PageHeader;
+using Ixtetor.Vcp.AspNetCore.Components.Web.Theming.MudBlazor.Layout;
+using PageHeader = Ixtetor.Vcp.AspNetCore.Components.Web.Theming.MudBlazor.Layout.PageHeader;
 
 namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit;
 
