@@ -141,7 +141,7 @@ public class FaqManagement : CmsKitProMudBlazorComponentBase
         {
             // Embed text in the form [Widget Type="…" groupName="…" sectionName="…"], built from
             // the row's group and section names as they are.
-            var widgetCode = $"[Widget Type=\"Poll\" groupName=\"{section.GroupName}\" sectionName=\"{section.Name}\"]";
+            var widgetCode = $"[Widget Type=\"Faq\" groupName=\"{section.GroupName}\" sectionName=\"{section.Name}\"]";
             // The browser clipboard call can reject, for instance when clipboard access is denied
             // or the page is not in a secure context. That lands in the catch below.
             await JsRuntime.InvokeVoidAsync("navigator.clipboard.writeText", widgetCode);
