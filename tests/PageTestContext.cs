@@ -1,0 +1,102 @@
+using Ixtetor.CmsKit.Server;
+using Ixtetor.Vcp;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
+using MudBlazor.Services;
+
+namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Tests;
+
+/// <summary>
+/// Renders one of the library's pages inside MudBlazor's providers, with the services registered through the
+/// entry points the host calls, the host's settings and the tests' seed.
+/// </summary>
+public abstract class PageTestContext : BunitContext, IAsyncLifetime
+{
+    protected PageTestContext()
+    {
+        JSInterop.Mode = JSRuntimeMode.Loose;
+    }
+
+    protected IRenderedComponent<ContainerFragment> RenderPage<TPage>(params (string Name, object? Value)[] parameters) where TPage : IComponent =>
+        RenderPage<TPage>([], parameters);
+
+    /// <summary>
+    /// Renders the page with every permission of the host's settings granted but the refused ones.
+    /// </summary>
+    protected IRenderedComponent<ContainerFragment> RenderPage<TPage>(string[] refusedPermissions, params (string Name, object? Value)[] parameters)
+        where TPage : IComponent
+    {
+        var settings = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Build()
+            .AsEnumerable().Where(setting => !refusedPermissions.Contains(setting.Value)).ToDictionary();
+        settings["CmsKit:SeedFile"] = "TestSeed.json";
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(settings).Build();
+
+        Services.AddMudServices();
+        Services.AddLocalization();
+        Services.AddVcpStandIns(configuration);
+        Services.AddCmsKitServerStandIn(configuration);
+        Services.AddCmsKitProAdminBlazorMudBlazor();
+
+        return Render(builder =>
+        {
+            builder.OpenComponent<MudPopoverProvider>(0);
+            builder.CloseComponent();
+            builder.OpenComponent<MudDialogProvider>(1);
+            builder.CloseComponent();
+            builder.OpenComponent<MudSnackbarProvider>(2);
+            builder.CloseComponent();
+            builder.OpenComponent<TPage>(3);
+            foreach (var (name, value) in parameters)
+            {
+                builder.AddComponentParameter(4, name, value);
+            }
+
+            builder.CloseComponent();
+        });
+    }
+
+    Task IAsyncLifetime.InitializeAsync() => Task.CompletedTask;
+
+    // MudBlazor's services dispose only asynchronously.
+    Task IAsyncLifetime.DisposeAsync() => DisposeAsync().AsTask();
+
+    protected T Server<T>() where T : notnull => Services.GetRequiredService<T>();
+
+    /// <summary>
+    /// Clicks the button, or menu item once its menu is open, whose text is the given one.
+    /// </summary>
+    protected static void Click(IRenderedComponent<ContainerFragment> cut, string text) =>
+        Element(cut, "button, .mud-menu-item, .mud-list-item", element => element.TextContent.Trim() == text).Click();
+
+    /// <summary>
+    /// Opens the actions menu of the table row that holds the text, then clicks the item.
+    /// </summary>
+    protected static void ClickRowAction(IRenderedComponent<ContainerFragment> cut, string rowText, string item)
+    {
+        Element(cut, "tr", row => row.TextContent.Contains(rowText)).QuerySelector("button")!.Click();
+        Click(cut, item);
+    }
+
+    /// <summary>
+    /// Types into the text field whose label starts with the given text, in the open dialog when there is one.
+    /// </summary>
+    protected static void Fill(IRenderedComponent<ContainerFragment> cut, string label, string value)
+    {
+        var inDialog = cut.FindAll(".mud-dialog").Any();
+        Element(cut, inDialog ? ".mud-dialog .mud-input-control" : ".mud-input-control",
+                control => control.QuerySelector("label")?.TextContent.Trim().StartsWith(label) == true)
+            .QuerySelector("input, textarea")!.Change(value);
+    }
+
+    /// <summary>
+    /// The last element that matches, once the page has rendered one: MudBlazor opens menus and dialogs
+    /// asynchronously.
+    /// </summary>
+    protected static AngleSharp.Dom.IElement Element(IRenderedComponent<ContainerFragment> cut, string selector, Func<AngleSharp.Dom.IElement, bool> match)
+    {
+        cut.WaitForState(() => cut.FindAll(selector).Any(match), TimeSpan.FromSeconds(5));
+        return cut.FindAll(selector).Last(match);
+    }
+}
