@@ -23,22 +23,12 @@ public abstract class PageTestContext : BunitContext, IAsyncLifetime
         RenderPage<TPage>([], parameters);
 
     /// <summary>
-    /// Renders the page with every permission of the host's settings granted but the refused ones.
+    /// Renders the page with the services added as AddServices adds them.
     /// </summary>
     protected IRenderedComponent<ContainerFragment> RenderPage<TPage>(string[] refusedPermissions, params (string Name, object? Value)[] parameters)
         where TPage : IComponent
     {
-        var settings = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Build()
-            .AsEnumerable().Where(setting => !refusedPermissions.Contains(setting.Value)).ToDictionary();
-        settings["CmsKit:SeedFile"] = "TestSeed.json";
-        var configuration = new ConfigurationBuilder().AddInMemoryCollection(settings).Build();
-
-        Services.AddMudServices();
-        Services.AddLocalization();
-        Services.AddVcpStandIns(configuration);
-        Services.AddCmsKitServerStandIn(configuration);
-        Services.AddCmsKitProAdminBlazorMudBlazor();
-
+        AddServices(refusedPermissions);
         return Render(builder =>
         {
             builder.OpenComponent<MudPopoverProvider>(0);
@@ -55,6 +45,23 @@ public abstract class PageTestContext : BunitContext, IAsyncLifetime
 
             builder.CloseComponent();
         });
+    }
+
+    /// <summary>
+    /// Registers the services as the host does, granting every permission of its settings but the refused ones.
+    /// </summary>
+    protected void AddServices(params string[] refusedPermissions)
+    {
+        var settings = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Build()
+            .AsEnumerable().Where(setting => !refusedPermissions.Contains(setting.Value)).ToDictionary();
+        settings["CmsKit:SeedFile"] = "TestSeed.json";
+        var configuration = new ConfigurationBuilder().AddInMemoryCollection(settings).Build();
+
+        Services.AddMudServices();
+        Services.AddLocalization();
+        Services.AddVcpStandIns(configuration);
+        Services.AddCmsKitServerStandIn(configuration);
+        Services.AddCmsKitProAdminBlazorMudBlazor();
     }
 
     Task IAsyncLifetime.InitializeAsync() => Task.CompletedTask;
