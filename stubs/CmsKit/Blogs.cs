@@ -147,21 +147,9 @@ namespace Ixtetor.CmsKit.Admin.Blogs
         public DateTime CreationTime { get; set; }
     }
 
-    public class CreateBlogPostDto
+    public class CreateBlogPostDto : UpdateBlogPostDto
     {
         public Guid BlogId { get; set; }
-
-        [Required]
-        public string Title { get; set; } = string.Empty;
-
-        [Required]
-        public string Slug { get; set; } = string.Empty;
-
-        public string? ShortDescription { get; set; }
-
-        public string? Content { get; set; }
-
-        public Guid? CoverImageMediaId { get; set; }
     }
 
     public class UpdateBlogPostDto

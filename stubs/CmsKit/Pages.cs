@@ -60,19 +60,7 @@ public class CreatePageInputDto : ExtensibleObject
     public string? Style { get; set; }
 }
 
-public class UpdatePageInputDto : ExtensibleObject
+public class UpdatePageInputDto : CreatePageInputDto
 {
-    [Required]
-    public string Title { get; set; } = string.Empty;
-
-    [Required]
-    public string Slug { get; set; } = string.Empty;
-
-    public string? Content { get; set; }
-
-    public string? Script { get; set; }
-
-    public string? Style { get; set; }
-
     public string ConcurrencyStamp { get; set; } = string.Empty;
 }

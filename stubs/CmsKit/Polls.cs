@@ -75,33 +75,9 @@ public class PollWithDetailsDto : PollDto
     public Collection<PollOptionDto> PollOptions { get; set; } = [];
 }
 
-public class CreatePollDto : ExtensibleObject
+public class CreatePollDto : UpdatePollDto
 {
-    [Required]
-    public string Question { get; set; } = string.Empty;
-
-    public string? Name { get; set; }
-
-    [Required]
-    public string Code { get; set; } = string.Empty;
-
-    public string? Widget { get; set; }
-
-    public DateTime StartDate { get; set; }
-
-    public DateTime? EndDate { get; set; }
-
-    public DateTime? ResultShowingEndDate { get; set; }
-
-    public bool ShowHoursLeft { get; set; }
-
     public bool AllowMultipleVote { get; set; }
-
-    public bool ShowVoteCount { get; set; }
-
-    public bool ShowResultWithoutGivingVote { get; set; }
-
-    public Collection<PollOptionDto> PollOptions { get; set; } = [];
 }
 
 public class UpdatePollDto : ExtensibleObject
