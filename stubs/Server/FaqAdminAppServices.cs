@@ -1,6 +1,7 @@
 // Stand-in for the CMS module's FAQ group, section and question admin services, kept in memory.
 using Ixtetor.CmsKit.Admin.Faqs;
 using Ixtetor.Vcp.Application.Dtos;
+using Ixtetor.Vcp.ObjectExtending;
 using static Ixtetor.CmsKit.Server.ServerChecks;
 
 namespace Ixtetor.CmsKit.Server;
@@ -83,7 +84,7 @@ public class FaqSectionAdminAppService(CmsKitStore store) : IFaqSectionAdminAppS
         section.GroupId = input.GroupId;
         section.Name = input.Name;
         section.Order = input.Order;
-        input.ExtraProperties.CopyTo(section.ExtraProperties);
+        input.ExtraProperties.CopyExtraPropertiesTo(section.ExtraProperties);
         return Fill(new FaqSectionDto(), section);
     });
 
@@ -100,7 +101,7 @@ public class FaqSectionAdminAppService(CmsKitStore store) : IFaqSectionAdminAppS
         dto.Name = section.Name;
         dto.Order = section.Order;
         dto.CreationTime = section.CreationTime;
-        section.ExtraProperties.CopyTo(dto.ExtraProperties);
+        section.ExtraProperties.CopyExtraPropertiesTo(dto.ExtraProperties);
         return dto;
     }
 }
@@ -138,7 +139,7 @@ public class FaqQuestionAdminAppService(CmsKitStore store) : IFaqQuestionAdminAp
         question.Title = input.Title;
         question.Text = input.Text;
         question.Order = input.Order;
-        input.ExtraProperties.CopyTo(question.ExtraProperties);
+        input.ExtraProperties.CopyExtraPropertiesTo(question.ExtraProperties);
         return ToDto(question);
     });
 
@@ -182,7 +183,7 @@ public class FaqQuestionAdminAppService(CmsKitStore store) : IFaqQuestionAdminAp
             Order = question.Order,
             CreationTime = question.CreationTime
         };
-        question.ExtraProperties.CopyTo(dto.ExtraProperties);
+        question.ExtraProperties.CopyExtraPropertiesTo(dto.ExtraProperties);
         return dto;
     }
 }

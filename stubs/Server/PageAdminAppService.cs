@@ -1,6 +1,7 @@
 // Stand-in for the CMS module's page admin service, kept in memory, with concurrency stamps.
 using Ixtetor.CmsKit.Admin.Pages;
 using Ixtetor.Vcp.Application.Dtos;
+using Ixtetor.Vcp.ObjectExtending;
 using static Ixtetor.CmsKit.Server.ServerChecks;
 
 namespace Ixtetor.CmsKit.Server;
@@ -29,7 +30,7 @@ public class PageAdminAppService(CmsKitStore store) : IPageAdminAppService
             ConcurrencyStamp = NewStamp(),
             CreationTime = DateTime.Now
         };
-        input.ExtraProperties.CopyTo(page.ExtraProperties);
+        input.ExtraProperties.CopyExtraPropertiesTo(page.ExtraProperties);
         store.Pages.Add(page);
         return ToDto(page);
     });
@@ -48,7 +49,7 @@ public class PageAdminAppService(CmsKitStore store) : IPageAdminAppService
         page.Content = input.Content;
         page.Script = input.Script;
         page.Style = input.Style;
-        input.ExtraProperties.CopyTo(page.ExtraProperties);
+        input.ExtraProperties.CopyExtraPropertiesTo(page.ExtraProperties);
         page.ConcurrencyStamp = NewStamp();
         page.LastModificationTime = DateTime.Now;
         return ToDto(page);
@@ -72,7 +73,7 @@ public class PageAdminAppService(CmsKitStore store) : IPageAdminAppService
             CreationTime = page.CreationTime,
             LastModificationTime = page.LastModificationTime
         };
-        page.ExtraProperties.CopyTo(dto.ExtraProperties);
+        page.ExtraProperties.CopyExtraPropertiesTo(dto.ExtraProperties);
         return dto;
     }
 }

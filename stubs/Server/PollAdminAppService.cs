@@ -27,22 +27,7 @@ public class PollAdminAppService(CmsKitStore store, CmsKitDefinitions definition
     {
         Validate(input);
         EnsureCodeIsFree(input.Code, null);
-        var poll = new Poll
-        {
-            Id = Guid.NewGuid(),
-            Question = input.Question,
-            Name = input.Name,
-            Code = input.Code,
-            Widget = input.Widget,
-            StartDate = input.StartDate,
-            EndDate = input.EndDate,
-            ResultShowingEndDate = input.ResultShowingEndDate,
-            ShowHoursLeft = input.ShowHoursLeft,
-            AllowMultipleVote = input.AllowMultipleVote,
-            ShowVoteCount = input.ShowVoteCount,
-            ShowResultWithoutGivingVote = input.ShowResultWithoutGivingVote,
-            Options = ToOptions(input.PollOptions, [])
-        };
+        var poll = Apply(new Poll { Id = Guid.NewGuid(), AllowMultipleVote = input.AllowMultipleVote }, input);
         store.Polls.Add(poll);
         return ToDetailsDto(poll);
     });
@@ -55,17 +40,7 @@ public class PollAdminAppService(CmsKitStore store, CmsKitDefinitions definition
         Validate(input);
         var poll = store.Polls.Get(id, "poll");
         EnsureCodeIsFree(input.Code, id);
-        poll.Question = input.Question;
-        poll.Name = input.Name;
-        poll.Code = input.Code;
-        poll.Widget = input.Widget;
-        poll.StartDate = input.StartDate;
-        poll.EndDate = input.EndDate;
-        poll.ResultShowingEndDate = input.ResultShowingEndDate;
-        poll.ShowHoursLeft = input.ShowHoursLeft;
-        poll.ShowVoteCount = input.ShowVoteCount;
-        poll.ShowResultWithoutGivingVote = input.ShowResultWithoutGivingVote;
-        poll.Options = ToOptions(input.PollOptions, poll.Options);
+        Apply(poll, input);
         return ToDetailsDto(poll);
     });
 
@@ -83,6 +58,25 @@ public class PollAdminAppService(CmsKitStore store, CmsKitDefinitions definition
                 .ToList()
         };
     });
+
+    /// <summary>
+    /// Copies the input onto the poll, its options included.
+    /// </summary>
+    private static Poll Apply(Poll poll, UpdatePollDto input)
+    {
+        poll.Question = input.Question;
+        poll.Name = input.Name;
+        poll.Code = input.Code;
+        poll.Widget = input.Widget;
+        poll.StartDate = input.StartDate;
+        poll.EndDate = input.EndDate;
+        poll.ResultShowingEndDate = input.ResultShowingEndDate;
+        poll.ShowHoursLeft = input.ShowHoursLeft;
+        poll.ShowVoteCount = input.ShowVoteCount;
+        poll.ShowResultWithoutGivingVote = input.ShowResultWithoutGivingVote;
+        poll.Options = ToOptions(input.PollOptions, poll.Options);
+        return poll;
+    }
 
     private void EnsureCodeIsFree(string code, Guid? exceptId)
     {

@@ -59,15 +59,4 @@ public static class ServerChecks
             Items = sorted.Skip(Math.Max(0, input.SkipCount)).Take(Math.Max(0, input.MaxResultCount)).ToList()
         };
     }
-
-    /// <summary>
-    /// Copies the extra properties onto the destination, replacing values of the same name.
-    /// </summary>
-    public static void CopyTo(this Dictionary<string, object?> source, Dictionary<string, object?> destination)
-    {
-        foreach (var (key, value) in source)
-        {
-            destination[key] = value;
-        }
-    }
 }

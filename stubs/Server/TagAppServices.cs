@@ -2,6 +2,7 @@
 using Ixtetor.CmsKit.Admin.Tags;
 using Ixtetor.CmsKit.Tags;
 using Ixtetor.Vcp.Application.Dtos;
+using Ixtetor.Vcp.ObjectExtending;
 using static Ixtetor.CmsKit.Server.ServerChecks;
 
 namespace Ixtetor.CmsKit.Server;
@@ -19,7 +20,7 @@ public class TagAdminAppService(CmsKitStore store, CmsKitDefinitions definitions
         Validate(input);
         EnsureNameIsFree(input.EntityType, input.Name, null);
         var tag = new Tag { Id = Guid.NewGuid(), EntityType = input.EntityType, Name = input.Name };
-        input.ExtraProperties.CopyTo(tag.ExtraProperties);
+        input.ExtraProperties.CopyExtraPropertiesTo(tag.ExtraProperties);
         store.Tags.Add(tag);
         return ToDto(tag);
     });
@@ -30,7 +31,7 @@ public class TagAdminAppService(CmsKitStore store, CmsKitDefinitions definitions
         var tag = store.Tags.Get(id, "tag");
         EnsureNameIsFree(tag.EntityType, input.Name, id);
         tag.Name = input.Name;
-        input.ExtraProperties.CopyTo(tag.ExtraProperties);
+        input.ExtraProperties.CopyExtraPropertiesTo(tag.ExtraProperties);
         return ToDto(tag);
     });
 
@@ -47,7 +48,7 @@ public class TagAdminAppService(CmsKitStore store, CmsKitDefinitions definitions
     internal static TagDto ToDto(Tag tag)
     {
         var dto = new TagDto { Id = tag.Id, EntityType = tag.EntityType, Name = tag.Name };
-        tag.ExtraProperties.CopyTo(dto.ExtraProperties);
+        tag.ExtraProperties.CopyExtraPropertiesTo(dto.ExtraProperties);
         return dto;
     }
 

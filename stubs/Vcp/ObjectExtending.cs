@@ -11,11 +11,17 @@ public static class ExtensibleObjectExtensions
     /// <summary>
     /// Copies every extra property of the source onto the destination, replacing values of the same name.
     /// </summary>
-    public static void MapExtraPropertiesTo(this ExtensibleObject source, ExtensibleObject destination)
+    public static void MapExtraPropertiesTo(this ExtensibleObject source, ExtensibleObject destination) =>
+        source.ExtraProperties.CopyExtraPropertiesTo(destination.ExtraProperties);
+
+    /// <summary>
+    /// Copies every entry onto the destination bag, replacing values of the same name.
+    /// </summary>
+    public static void CopyExtraPropertiesTo(this Dictionary<string, object?> source, Dictionary<string, object?> destination)
     {
-        foreach (var property in source.ExtraProperties)
+        foreach (var (key, value) in source)
         {
-            destination.ExtraProperties[property.Key] = property.Value;
+            destination[key] = value;
         }
     }
 }
