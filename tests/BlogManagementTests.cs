@@ -50,8 +50,7 @@ public class BlogManagementTests : PageTestContext
         cut.WaitForAssertion(() => Assert.Contains("This blog has 2 blog post(s)", cut.Markup));
         Assert.True(Element(cut, "button", b => b.TextContent.Trim() == "Delete").HasAttribute("disabled"));
 
-        Element(cut, ".mud-dialog .mud-select", _ => true).MouseDown();
-        Click(cut, "Beta");
+        Choose(cut, ".mud-dialog .mud-select", _ => true, "Beta");
         Click(cut, "Delete");
 
         cut.WaitForAssertion(() => Assert.DoesNotContain("Alpha", cut.Find("tbody").TextContent));

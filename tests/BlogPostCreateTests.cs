@@ -22,8 +22,7 @@ public class BlogPostCreateTests : PageTestContext
     {
         var cover = new byte[] { 137, 80, 78, 71, 1, 2 };
         var cut = RenderPage<BlogPostCreate>();
-        Element(cut, ".mud-select", select => select.TextContent.Contains("Blog")).MouseDown();
-        Click(cut, "Beta");
+        Choose(cut, ".mud-select", select => select.TextContent.Contains("Blog"), "Beta");
         cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(cover, "cover.png"));
         cut.WaitForAssertion(() => Assert.Contains("cover.png", cut.Markup));
         Fill(cut, "Title", "My first post");

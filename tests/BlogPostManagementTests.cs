@@ -21,8 +21,7 @@ public class BlogPostManagementTests : PageTestContext
     {
         var cut = RenderPage<BlogPostManagement>();
         cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll("tbody tr").Count));
-        Element(cut, ".mud-select", select => select.TextContent.Contains("Status")).MouseDown();
-        Click(cut, "Archived");
+        Choose(cut, ".mud-select", select => select.TextContent.Contains("Status"), "Archived");
 
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll("tbody tr")));
         Assert.Contains("Old post", cut.Find("tbody").TextContent);

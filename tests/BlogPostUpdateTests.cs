@@ -21,8 +21,9 @@ public class BlogPostUpdateTests : PageTestContext
         return cut;
     }
 
+    // It doesn't wait for the field, so that WaitForAssertion can retry it.
     private static string Input(IRenderedComponent<ContainerFragment> cut, string label) =>
-        Element(cut, ".mud-input-control", control => control.QuerySelector("label")?.TextContent.Trim().StartsWith(label) == true)
+        cut.FindAll(".mud-input-control").Last(control => control.QuerySelector("label")?.TextContent.Trim().StartsWith(label) == true)
             .QuerySelector("input")!.GetAttribute("value") ?? string.Empty;
 
     private Task<BlogPostDto> PostAsync() => Server<IBlogPostAdminAppService>().GetAsync(LivePost);
@@ -44,7 +45,7 @@ public class BlogPostUpdateTests : PageTestContext
         var cover = new byte[] { 9, 8, 7 };
         var cut = RenderLivePost();
         Fill(cut, "Title", "Fresh news today");
-        Assert.Equal("Fresh-news-today", Input(cut, "Slug"));
+        cut.WaitForAssertion(() => Assert.Equal("Fresh-news-today", Input(cut, "Slug")));
         Fill(cut, "Content", "Body");
         Fill(cut, "Tags", "green, blue");
         cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(cover, "new.png"));

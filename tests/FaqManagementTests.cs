@@ -16,8 +16,7 @@ public class FaqManagementTests : PageTestContext
     {
         var cut = RenderPage<FaqManagement>();
         cut.WaitForAssertion(() => Assert.Contains("Billing", cut.Find("tbody").TextContent));
-        Element(cut, ".mud-select", select => select.TextContent.Contains("Group name")).MouseDown();
-        Click(cut, "Other");
+        Choose(cut, ".mud-select", select => select.TextContent.Contains("Group name"), "Other");
 
         cut.WaitForAssertion(() => Assert.DoesNotContain("Billing", cut.Find("tbody").TextContent));
         Assert.Contains("Shipping", cut.Find("tbody").TextContent);
@@ -28,8 +27,7 @@ public class FaqManagementTests : PageTestContext
     {
         var cut = RenderPage<FaqManagement>();
         Click(cut, "New FAQ section");
-        Element(cut, ".mud-dialog .mud-select", _ => true).MouseDown();
-        Click(cut, "Other");
+        Choose(cut, ".mud-dialog .mud-select", _ => true, "Other");
         Fill(cut, "Name", "Returns");
         Fill(cut, "Order", "3");
         Click(cut, "Save");

@@ -9,12 +9,12 @@ public class PageFeedbacksManagementTests : PageTestContext
     public void Filters_by_handled_useful_url_entity_type_and_entity_id()
     {
         var cut = RenderPage<PageFeedbacksManagement>();
-        Assert.Equal(["/blog/live-post", "/home"], RowsAfter(cut, () => { }));
-        Assert.Equal(["/blog/live-post"], RowsAfter(cut, () => Select(cut, "Handled", "Yes")));
-        Assert.Equal(["/home"], RowsAfter(cut, () => { Select(cut, "Handled", "-"); Select(cut, "Useful", "Yes"); }));
-        Assert.Equal(["/blog/live-post"], RowsAfter(cut, () => { Select(cut, "Useful", "-"); Fill(cut, "URL", "live"); }));
-        Assert.Equal(["/home"], RowsAfter(cut, () => { Fill(cut, "URL", ""); Select(cut, "Entity type", "Page"); }));
-        Assert.Empty(RowsAfter(cut, () => Fill(cut, "Entity ID", "live-post")));
+        AssertRowsAfter(cut, () => { }, "/blog/live-post", "/home");
+        AssertRowsAfter(cut, () => Select(cut, "Handled", "Yes"), "/blog/live-post");
+        AssertRowsAfter(cut, () => { Select(cut, "Handled", "-"); Select(cut, "Useful", "Yes"); }, "/home");
+        AssertRowsAfter(cut, () => { Select(cut, "Useful", "-"); Fill(cut, "URL", "live"); }, "/blog/live-post");
+        AssertRowsAfter(cut, () => { Fill(cut, "URL", ""); Select(cut, "Entity type", "Page"); }, "/home");
+        AssertRowsAfter(cut, () => Fill(cut, "Entity ID", "live-post"));
     }
 
     [Fact]
@@ -58,16 +58,16 @@ public class PageFeedbacksManagementTests : PageTestContext
         Assert.Null(settings.Single(setting => setting.EntityType == "BlogPost").EmailAddresses);
     }
 
-    private static void Select(IRenderedComponent<ContainerFragment> cut, string label, string item)
-    {
-        Element(cut, ".mud-select", select => select.QuerySelector("label")?.TextContent.Trim() == label).MouseDown();
-        Click(cut, item);
-    }
+    private static void Select(IRenderedComponent<ContainerFragment> cut, string label, string item) =>
+        Choose(cut, ".mud-select", select => select.QuerySelector("label")?.TextContent.Trim() == label, item);
 
-    private static string[] RowsAfter(IRenderedComponent<ContainerFragment> cut, Action setFilters)
+    /// <summary>
+    /// Sets the filters, searches, and waits for the rows' URLs.
+    /// </summary>
+    private static void AssertRowsAfter(IRenderedComponent<ContainerFragment> cut, Action setFilters, params string[] urls)
     {
         setFilters();
         Click(cut, "Search");
-        return cut.FindAll("tbody a").Select(link => link.TextContent.Trim()).Order().ToArray();
+        cut.WaitForAssertion(() => Assert.Equal(urls, cut.FindAll("tbody a").Select(link => link.TextContent.Trim()).Order()));
     }
 }

@@ -17,6 +17,8 @@ public abstract class PageTestContext : BunitContext, IAsyncLifetime
     protected PageTestContext()
     {
         JSInterop.Mode = JSRuntimeMode.Loose;
+        // A loaded machine renders MudBlazor's asynchronous popovers and dialogs slower than bUnit's default second.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
     }
 
     protected IRenderedComponent<ContainerFragment> RenderPage<TPage>(params (string Name, object? Value)[] parameters) where TPage : IComponent =>
@@ -84,6 +86,21 @@ public abstract class PageTestContext : BunitContext, IAsyncLifetime
     {
         Element(cut, "tr", row => row.TextContent.Contains(rowText)).QuerySelector("button")!.Click();
         Click(cut, item);
+        // The menu closes asynchronously: until it has, its items would be found before what the item opens.
+        cut.WaitForState(() => cut.FindAll(".mud-popover-open").Count == 0);
+    }
+
+    /// <summary>
+    /// Picks the item of the select that matches, and waits until the select shows the picked value, which
+    /// MudBlazor sets asynchronously.
+    /// </summary>
+    protected static void Choose(IRenderedComponent<ContainerFragment> cut, string selector, Func<AngleSharp.Dom.IElement, bool> match, string item)
+    {
+        string? Shown() => cut.FindAll(selector).Last(match).QuerySelector("input")!.GetAttribute("value");
+        Element(cut, selector, match).MouseDown();
+        var before = Shown();
+        Click(cut, item);
+        cut.WaitForAssertion(() => Assert.NotEqual(before, Shown()));
     }
 
     /// <summary>
@@ -103,7 +120,8 @@ public abstract class PageTestContext : BunitContext, IAsyncLifetime
     /// </summary>
     protected static AngleSharp.Dom.IElement Element(IRenderedComponent<ContainerFragment> cut, string selector, Func<AngleSharp.Dom.IElement, bool> match)
     {
-        cut.WaitForState(() => cut.FindAll(selector).Any(match), TimeSpan.FromSeconds(5));
-        return cut.FindAll(selector).Last(match);
+        AngleSharp.Dom.IElement? found = null;
+        cut.WaitForState(() => (found = cut.FindAll(selector).LastOrDefault(match)) != null);
+        return found!;
     }
 }

@@ -16,6 +16,7 @@ public class PermissionsTests : PageTestContext
         Assert.DoesNotContain(cut.FindAll("button"), button => button.TextContent.Trim() == "New tag");
 
         cut.FindAll("tr").First(row => row.TextContent.Contains("red")).QuerySelector("button")!.Click();
+        Element(cut, ".mud-popover-open", _ => true);
         Assert.DoesNotContain(cut.FindAll(".mud-menu-item"), item => item.TextContent.Trim() is "Edit" or "Delete");
         Assert.Empty(cut.FindComponents<global::MudBlazor.MudDialog>());
     }

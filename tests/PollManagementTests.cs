@@ -13,7 +13,7 @@ public class PollManagementTests : PageTestContext
         var cut = RenderPage<PollManagement>();
         Click(cut, "New poll");
         Fill(cut, "Question", "Best Pet Ever");
-        Assert.Equal("best-pet-ever", Input(cut, "Name").GetAttribute("value"));
+        cut.WaitForAssertion(() => Assert.Equal("best-pet-ever", Input(cut, "Name").GetAttribute("value")));
         foreach (var option in new[] { "Cat", "Dog", "Fish" })
         {
             Fill(cut, "New option", option);
@@ -78,8 +78,9 @@ public class PollManagementTests : PageTestContext
         Assert.Equal("[Widget Type=\"Poll\" Code=\"drinks01\"]", JSInterop.VerifyInvoke("navigator.clipboard.writeText").Arguments[0]);
     }
 
+    // It doesn't wait for the field, so that WaitForAssertion can retry it.
     private static AngleSharp.Dom.IElement Input(IRenderedComponent<ContainerFragment> cut, string label) =>
-        Element(cut, ".mud-dialog .mud-input-control", control => control.QuerySelector("label")?.TextContent.StartsWith(label) == true)
+        cut.FindAll(".mud-dialog .mud-input-control").Last(control => control.QuerySelector("label")?.TextContent.StartsWith(label) == true)
             .QuerySelector("input")!;
 
     private static AngleSharp.Dom.IElement OptionButton(IRenderedComponent<ContainerFragment> cut, string option, int index) =>

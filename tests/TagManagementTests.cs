@@ -10,8 +10,7 @@ public class TagManagementTests : PageTestContext
     {
         var cut = RenderPage<TagManagement>();
         Click(cut, "New tag");
-        Element(cut, ".mud-dialog .mud-select", _ => true).MouseDown();
-        Click(cut, "Page");
+        Choose(cut, ".mud-dialog .mud-select", _ => true, "Page");
         Fill(cut, "Name", "blue");
         Click(cut, "Save");
         cut.WaitForAssertion(() => Assert.Contains("blue", cut.Find("tbody").TextContent));

@@ -16,7 +16,7 @@ public class UrlForwardingManagementTests : PageTestContext
         Fill(cut, "Test input", "/BLOG/42");
         cut.WaitForAssertion(() => Assert.Equal("/posts/42", TestOutput(cut)));
         Fill(cut, "Test input", "/news/42");
-        Assert.Equal("The test input doesn't match the source.", TestOutput(cut));
+        cut.WaitForAssertion(() => Assert.Equal("The test input doesn't match the source.", TestOutput(cut)));
         Click(cut, "Save");
 
         cut.WaitForAssertion(() => Assert.Contains("/posts/$1", cut.Find("tbody").TextContent));
@@ -35,6 +35,6 @@ public class UrlForwardingManagementTests : PageTestContext
     }
 
     private static string? TestOutput(IRenderedComponent<ContainerFragment> cut) =>
-        Element(cut, ".mud-dialog .mud-input-control", control => control.TextContent.Contains("Test output"))
+        cut.FindAll(".mud-dialog .mud-input-control").Last(control => control.TextContent.Contains("Test output"))
             .QuerySelector("input")!.GetAttribute("value");
 }
