@@ -5,7 +5,6 @@ using Ixtetor.CmsKit.Admin.Blogs;
 using Ixtetor.CmsKit.Admin.MediaDescriptors;
 using Ixtetor.CmsKit.Admin.Tags;
 using MudBlazor;
-using Ixtetor.Vcp.Content;
 
 namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit;
 
@@ -69,39 +68,11 @@ public partial class BlogPostCreate
 
             if (CoverImage != null)
             {
-                await using var memoryStream = new MemoryStream();
-                await using var fileStream = CoverImage.OpenReadStream(1024 * 1024 * 10); // Max file size 10MB
-
-                await fileStream.CopyToAsync(memoryStream);
-                memoryStream.Position = 0;
-
-                var createMediaInput = new CreateMediaInputWithStream()
-                {
-                    Name = CoverImage.Name,
-                    File = new RemoteStreamContent(
-                        stream: memoryStream,
-                        fileName: CoverImage.Name
-                    )
-                };
-
-                BlogPost.CoverImageMediaId = (await MediaDescriptorAdminAppService.CreateAsync("BlogPost", createMediaInput)).Id;
+                BlogPost.CoverImageMediaId = await BlogPostCoverImageAndTags.UploadCoverImageAsync(MediaDescriptorAdminAppService, CoverImage);
             }
 
             var blogPost = await BlogPostAdminAppService.CreateAsync(BlogPost);
-
-            // Tags are only sent when the field has text, as on the update page.
-            if (!string.IsNullOrWhiteSpace(Tags))
-            {
-                await EntityTagAdminAppService.SetEntityTagsAsync(new EntityTagSetDto
-                {
-                    EntityId = blogPost.Id.ToString(),
-                    EntityType = "BlogPost",
-                    Tags = Tags.Split(",")
-                        .Select(t => t.Trim())
-                        .Where(t => !string.IsNullOrEmpty(t))
-                        .ToList()
-                });
-            }
+            await BlogPostCoverImageAndTags.SetTagsAsync(EntityTagAdminAppService, blogPost.Id, Tags);
 
             NavigationManager.NavigateTo($"{CulturePrefix}/Cms/BlogPosts");
         }

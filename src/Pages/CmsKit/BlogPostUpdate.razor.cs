@@ -113,47 +113,13 @@ public partial class BlogPostUpdate
 
             if (CoverImage != null)
             {
-                await using var memoryStream = new MemoryStream();
-                // OpenReadStream throws once the file exceeds the 10 MB limit given here, and the
-                // catch below reports it through HandleErrorAsync.
-                await using var fileStream = CoverImage.OpenReadStream(1024 * 1024 * 10); // Max file size 10MB
-
-                await fileStream.CopyToAsync(memoryStream);
-                // The copy leaves the stream at its end, so it is rewound before being wrapped,
-                // otherwise the upload would send no bytes.
-                memoryStream.Position = 0;
-
-                var createMediaInput = new CreateMediaInputWithStream()
-                {
-                    Name = CoverImage.Name,
-                    File = new RemoteStreamContent(
-                        stream: memoryStream,
-                        fileName: CoverImage.Name
-                    )
-                };
-
                 // The new media id replaces any earlier cover before the post is saved, so the
                 // update stores the fresh image.
-                BlogPost.CoverImageMediaId = (await MediaDescriptorAdminAppService.CreateAsync("BlogPost", createMediaInput)).Id;
+                BlogPost.CoverImageMediaId = await BlogPostCoverImageAndTags.UploadCoverImageAsync(MediaDescriptorAdminAppService, CoverImage);
             }
 
             await BlogPostAdminAppService.UpdateAsync(Id, BlogPost);
-            
-            // Tags are only sent when the field has text; clearing the field leaves the stored
-            // tags unchanged rather than removing them.
-            if (!string.IsNullOrWhiteSpace((string?)Tags))
-            {
-                // Tag'leri kaydet
-                await EntityTagAdminAppService.SetEntityTagsAsync(new EntityTagSetDto
-                {
-                    EntityId = Id.ToString(),
-                    EntityType = "BlogPost",
-                    Tags = Tags.Split(",")
-                        .Select(t => t.Trim())
-                        .Where(t => !string.IsNullOrEmpty(t))
-                        .ToList()
-                });
-            }
+            await BlogPostCoverImageAndTags.SetTagsAsync(EntityTagAdminAppService, Id, Tags);
 
             NavigationManager.NavigateTo($"{CulturePrefix}/Cms/BlogPosts");
         }
