@@ -12,8 +12,6 @@ public class BlogPostCreateTests : PageTestContext
 {
     private static readonly Guid Beta = Guid.Parse("00000000-0000-0000-0000-000000000002");
 
-    private string Uri => Services.GetRequiredService<NavigationManager>().Uri;
-
     private Task<List<BlogPostListDto>> PostsAsync() =>
         Server<IBlogPostAdminAppService>().GetListAsync(new BlogPostGetListInput()).ContinueWith(task => task.Result.Items.ToList());
 

@@ -12,8 +12,6 @@ public class BlogPostUpdateTests : PageTestContext
 {
     private static readonly Guid LivePost = Guid.Parse("00000000-0000-0000-0000-000000000102");
 
-    private string Uri => Services.GetRequiredService<NavigationManager>().Uri;
-
     private IRenderedComponent<ContainerFragment> RenderLivePost()
     {
         var cut = RenderPage<BlogPostUpdate>(("Id", LivePost));

@@ -72,7 +72,7 @@ public class FaqManagementTests : PageTestContext
         var cut = RenderPage<FaqManagement>();
         ClickRowAction(cut, "Billing", "Manage questions");
 
-        cut.WaitForAssertion(() => Assert.Equal($"http://localhost/Cms/Faqs/Questions/{Billing}", Services.GetRequiredService<NavigationManager>().Uri));
+        cut.WaitForAssertion(() => Assert.Equal($"http://localhost/Cms/Faqs/Questions/{Billing}", Uri));
     }
 
     [Fact]

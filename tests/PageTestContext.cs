@@ -74,6 +74,11 @@ public abstract class PageTestContext : BunitContext, IAsyncLifetime
     protected T Server<T>() where T : notnull => Services.GetRequiredService<T>();
 
     /// <summary>
+    /// Where the page has navigated to.
+    /// </summary>
+    protected string Uri => Services.GetRequiredService<NavigationManager>().Uri;
+
+    /// <summary>
     /// Clicks the button, or menu item once its menu is open, whose text is the given one.
     /// </summary>
     protected static void Click(IRenderedComponent<ContainerFragment> cut, string text) =>

@@ -12,8 +12,6 @@ public class PagesTests : PageTestContext
     private static readonly Guid Home = Guid.Parse("00000000-0000-0000-0000-000000000401");
     private static readonly Guid Contact = Guid.Parse("00000000-0000-0000-0000-000000000402");
 
-    private string Uri => Services.GetRequiredService<NavigationManager>().Uri;
-
     private Page Stored(Guid id) => Server<CmsKitStore>().Pages.Single(page => page.Id == id);
 
     [Fact]
