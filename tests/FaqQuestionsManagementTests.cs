@@ -6,12 +6,18 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Tests;
 public class FaqQuestionsManagementTests : PageTestContext
 {
     private static readonly Guid Billing = Guid.Parse("00000000-0000-0000-0000-000000000601");
+    private static readonly Guid Shipping = Guid.Parse("00000000-0000-0000-0000-000000000602");
     private static readonly Guid One = Guid.Parse("00000000-0000-0000-0000-000000000701");
     private static readonly Guid Two = Guid.Parse("00000000-0000-0000-0000-000000000702");
 
     private IRenderedComponent<ContainerFragment> RenderBilling() => RenderPage<FaqQuestionsManagement>(("SectionId", Billing));
 
     private FaqQuestion Stored(Guid id) => Server<CmsKitStore>().FaqQuestions.Single(question => question.Id == id);
+
+    private List<FaqQuestion> InBilling() => Server<CmsKitStore>().FaqQuestions.Where(question => question.SectionId == Billing).ToList();
+
+    private static List<string> Titles(IRenderedComponent<ContainerFragment> cut) =>
+        cut.FindAll("tbody tr td[data-label=Title]").Select(cell => cell.TextContent).ToList();
 
     [Fact]
     public void Creates_a_question_in_the_section()
@@ -50,23 +56,21 @@ public class FaqQuestionsManagementTests : PageTestContext
         Click(cut, "Delete");
 
         cut.WaitForAssertion(() => Assert.DoesNotContain("Q two", cut.Find("tbody").TextContent));
-        Assert.Equal(One, Assert.Single(Server<CmsKitStore>().FaqQuestions).Id);
+        Assert.Equal(One, Assert.Single(InBilling()).Id);
     }
 
     [Fact]
-    public void Moves_a_question_up_and_down()
+    public void Moves_a_question_up_and_down_one_place_among_equal_orders()
     {
-        var cut = RenderBilling();
-        ClickRowAction(cut, "Q two", "Move up");
+        var cut = RenderPage<FaqQuestionsManagement>(("SectionId", Shipping));
+        ClickRowAction(cut, "S three", "Move up");
 
-        cut.WaitForAssertion(() => Assert.Contains("Q two", cut.Find("tbody tr").TextContent));
+        cut.WaitForAssertion(() => Assert.Equal(["S one", "S three", "S two"], Titles(cut)));
         Assert.Contains("Moved up.", cut.Find(".mud-snackbar").TextContent);
-        Assert.Equal((1, 2), (Stored(Two).Order, Stored(One).Order));
 
-        ClickRowAction(cut, "Q two", "Move down");
-        cut.WaitForAssertion(() => Assert.Contains("Q one", cut.Find("tbody tr").TextContent));
+        ClickRowAction(cut, "S one", "Move down");
+        cut.WaitForAssertion(() => Assert.Equal(["S three", "S one", "S two"], Titles(cut)));
         Assert.Contains(cut.FindAll(".mud-snackbar"), snackbar => snackbar.TextContent.Contains("Moved down."));
-        Assert.Equal((1, 2), (Stored(One).Order, Stored(Two).Order));
     }
 
     [Fact]
@@ -91,6 +95,6 @@ public class FaqQuestionsManagementTests : PageTestContext
         cut.WaitForAssertion(() => Assert.Contains("The request is not valid.", cut.Markup));
         Assert.Contains("The Text field is required.", cut.Markup);
         Assert.Contains(cut.FindAll(".mud-dialog input"), input => input.GetAttribute("value") == "Q three");
-        Assert.Equal(2, Server<CmsKitStore>().FaqQuestions.Count);
+        Assert.Equal(2, InBilling().Count);
     }
 }

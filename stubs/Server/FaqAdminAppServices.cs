@@ -150,25 +150,26 @@ public class FaqQuestionAdminAppService(CmsKitStore store) : IFaqQuestionAdminAp
     public Task MoveDownAsync(Guid id) => store.RunAsync(() => Move(id, 1));
 
     /// <summary>
-    /// Swaps the question's order with its neighbour's in the section, in the list's order (by Order, ties as stored).
+    /// Swaps the question's place with its neighbour's in the section, in the list's order (by Order, ties as stored),
+    /// then numbers the section's questions in that order from its lowest Order.
     /// </summary>
     private void Move(Guid id, int step)
     {
         var question = store.FaqQuestions.Get(id, "FAQ question");
         var siblings = store.FaqQuestions.Where(other => other.SectionId == question.SectionId).OrderBy(other => other.Order).ToList();
-        var index = siblings.IndexOf(question) + step;
-        if (index < 0 || index >= siblings.Count)
+        var index = siblings.IndexOf(question);
+        if (index + step < 0 || index + step >= siblings.Count)
         {
             throw new InvalidOperationException(step < 0
                 ? "The first question of a section can't move up."
                 : "The last question of a section can't move down.");
         }
 
-        var neighbour = siblings[index];
-        (question.Order, neighbour.Order) = (neighbour.Order, question.Order);
-        if (question.Order == neighbour.Order)
+        var lowest = siblings[0].Order;
+        (siblings[index], siblings[index + step]) = (siblings[index + step], siblings[index]);
+        for (var place = 0; place < siblings.Count; place++)
         {
-            question.Order += step;
+            siblings[place].Order = lowest + place;
         }
     }
 
