@@ -70,6 +70,20 @@ public class CommentDetailTests : PageTestContext
     }
 
     [Fact]
+    public void The_reply_to_link_shows_the_parent_comment_with_its_replies()
+    {
+        var cut = RenderPage<CommentDetail>(("Id", ByBob));
+        cut.WaitForAssertion(() => Assert.Contains("Reply to bob", Assert.Single(Replies(cut))));
+
+        // The router sets the new Id on the page it already shows.
+        cut.FindComponent<CommentDetail>().Render(parameters => parameters.Add(page => page.Id, First));
+
+        cut.WaitForAssertion(() => Assert.Equal(2, Replies(cut).Count));
+        Assert.Contains("First!", Details(cut));
+        Assert.Contains(Replies(cut), reply => reply.Contains("Reply by bob"));
+    }
+
+    [Fact]
     public async Task Deleting_a_reply_removes_it_and_its_replies()
     {
         var cut = RenderFirst();
