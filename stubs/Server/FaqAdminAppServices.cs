@@ -158,7 +158,8 @@ public class FaqQuestionAdminAppService(CmsKitStore store) : IFaqQuestionAdminAp
         var question = store.FaqQuestions.Get(id, "FAQ question");
         var siblings = store.FaqQuestions.Where(other => other.SectionId == question.SectionId).OrderBy(other => other.Order).ToList();
         var index = siblings.IndexOf(question);
-        if (index + step < 0 || index + step >= siblings.Count)
+        var target = index + step;
+        if (target < 0 || target >= siblings.Count)
         {
             throw new InvalidOperationException(step < 0
                 ? "The first question of a section can't move up."
@@ -166,7 +167,7 @@ public class FaqQuestionAdminAppService(CmsKitStore store) : IFaqQuestionAdminAp
         }
 
         var lowest = siblings[0].Order;
-        (siblings[index], siblings[index + step]) = (siblings[index + step], siblings[index]);
+        (siblings[index], siblings[target]) = (siblings[target], siblings[index]);
         for (var place = 0; place < siblings.Count; place++)
         {
             siblings[place].Order = lowest + place;

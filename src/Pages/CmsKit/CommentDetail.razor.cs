@@ -49,8 +49,8 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit
 
         protected override async Task OnInitializedAsync()
         {
-            // Read once at start, not again when the Id changes; it gates both the delete menu item and whether the dialog is
-            // rendered at all.
+            // Read once at start, not again when the Id changes; it gates both the delete menu
+            // item and whether the dialog is rendered at all.
             HasDeletePermission = await AuthorizationService.IsGrantedAsync("CmsKit.Comments.Delete");
         }
 
@@ -59,12 +59,7 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit
             // Runs again when only the route's Id changes, as the ReplyTo link does: the same page
             // then shows the other comment and its replies.
             await GetCommentAsync();
-            if (_table != null)
-            {
-                await InvokeAsync(() =>
-                    _table.ReloadServerData()
-                );
-            }
+            await SearchCommentsAsync();
         }
 
         protected virtual async Task GetCommentAsync()
