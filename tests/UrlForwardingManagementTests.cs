@@ -15,6 +15,9 @@ public class UrlForwardingManagementTests : PageTestContext
         Element(cut, ".mud-dialog .mud-checkbox", _ => true).QuerySelector("input")!.Change(true);
         Fill(cut, "Test input", "/BLOG/42");
         cut.WaitForAssertion(() => Assert.Equal("/posts/42", TestOutput(cut)));
+        Fill(cut, "Source", "^/blog/(");
+        cut.WaitForAssertion(() => Assert.Equal("The test input doesn't match the source.", TestOutput(cut)));
+        Fill(cut, "Source", "^/blog/(\\d+)$");
         Fill(cut, "Test input", "/news/42");
         cut.WaitForAssertion(() => Assert.Equal("The test input doesn't match the source.", TestOutput(cut)));
         Click(cut, "Save");

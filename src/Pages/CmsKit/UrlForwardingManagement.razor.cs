@@ -309,10 +309,19 @@ public partial class UrlForwardingManagement
         var target = isCreate ? NewEntity.Target : EditingEntity.Target;
 
         // The test follows the configured RegexIgnoreCase setting, so its result matches the case
-        // handling configured for rules.
-        var match = Options.Value.RegexIgnoreCase
-            ? System.Text.RegularExpressions.Regex.Match(RegexTestInput, source, System.Text.RegularExpressions.RegexOptions.IgnoreCase)
-            : System.Text.RegularExpressions.Regex.Match(RegexTestInput, source);
+        // handling configured for rules. A missing source, or one that is not yet a valid pattern,
+        // counts as no match.
+        System.Text.RegularExpressions.Match match;
+        try
+        {
+            match = Options.Value.RegexIgnoreCase
+                ? System.Text.RegularExpressions.Regex.Match(RegexTestInput, source, System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+                : System.Text.RegularExpressions.Regex.Match(RegexTestInput, source);
+        }
+        catch (ArgumentException)
+        {
+            match = System.Text.RegularExpressions.Match.Empty;
+        }
 
         if (!match.Success)
         {
