@@ -85,15 +85,15 @@ public class FaqQuestionsManagementTests : PageTestContext
     }
 
     [Fact]
-    public void A_refused_save_shows_the_failed_member_and_keeps_the_input()
+    public void A_save_with_an_empty_field_is_stopped_by_the_form_and_keeps_the_input()
     {
         var cut = RenderBilling();
         Click(cut, "New question");
         Fill(cut, "Title", "Q three");
         Click(cut, "Save");
 
-        cut.WaitForAssertion(() => Assert.Contains("The request is not valid.", cut.Markup));
-        Assert.Contains("The Text field is required.", cut.Markup);
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".mud-dialog [aria-invalid=true]")));
+        Assert.DoesNotContain("The request is not valid.", cut.Markup);
         Assert.Contains(cut.FindAll(".mud-dialog input"), input => input.GetAttribute("value") == "Q three");
         Assert.Equal(2, InBilling().Count);
     }

@@ -175,6 +175,15 @@ public class FaqQuestionsManagement : CmsKitProMudBlazorComponentBase
     {
         try
         {
+            if (_createForm != null)
+            {
+                await _createForm.Validate();
+                if (!_createForm.IsValid)
+                {
+                    return;
+                }
+            }
+
             await FaqQuestionAdminAppService.CreateAsync(NewEntity);
             // On failure the error is handled and the dialog stays open with the entered values
             // still in NewEntity.
@@ -214,6 +223,15 @@ public class FaqQuestionsManagement : CmsKitProMudBlazorComponentBase
     {
         try
         {
+            if (_editForm != null)
+            {
+                await _editForm.Validate();
+                if (!_editForm.IsValid)
+                {
+                    return;
+                }
+            }
+
             await FaqQuestionAdminAppService.UpdateAsync(EditingEntityId, EditingEntity);
             // Close happens only after a successful update. An exception keeps the dialog open
             // with the edits intact.
