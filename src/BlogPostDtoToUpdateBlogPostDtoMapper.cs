@@ -5,7 +5,7 @@ using Ixtetor.Vcp.Mapperly;
 namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor;
 
 [Mapper]
-public partial class BlogPostDtoToUpdateBlogDtoMapper
+public partial class BlogPostDtoToUpdateBlogPostDtoMapper
         : MapperBase<BlogPostDto, UpdateBlogPostDto>
 {
     public override partial UpdateBlogPostDto Map(BlogPostDto source);
