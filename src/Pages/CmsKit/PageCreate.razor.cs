@@ -17,12 +17,6 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit;
 [Route("/{culture}/Cms/Pages/Create")]
 public class PageCreate : CmsKitProMudBlazorComponentBase
 {
-    /// <summary>
-    /// Raw SVG path markup handed to MudIcon as its icon content.
-    /// </summary>
-    private const string InfoIconSvg =
-        "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M12 2C6.48 2 2 6.48 2 12s4.48 10 10 10 10-4.48 10-10S17.52 2 12 2zm1 15h-2v-6h2v6zm0-8h-2V7h2v2z\"/>";
-
     [Parameter]
     public string? Culture { get; set; }
 
@@ -144,7 +138,7 @@ public class PageCreate : CmsKitProMudBlazorComponentBase
         formBuilder.AddAttribute(26, "ChildContent", new RenderFragment(tooltipBuilder =>
         {
             tooltipBuilder.OpenComponent<MudIcon>(27);
-            tooltipBuilder.AddComponentParameter(28, "Icon", InfoIconSvg);
+            tooltipBuilder.AddComponentParameter(28, "Icon", Icons.Material.Filled.Info);
             tooltipBuilder.AddComponentParameter(29, "Size", Size.Small);
             tooltipBuilder.CloseComponent();
         }));

@@ -26,13 +26,6 @@ public class PageFeedbacksManagement : CmsKitProMudBlazorComponentBase
 {
     private const int UrlDisplayLength = 128;
 
-    private const string SearchIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M15.5 14h-.79l-.28-.27C15.41 12.59 16 11.11 16 9.5 16 5.91 13.09 3 9.5 3S3 5.91 3 9.5 5.91 16 9.5 16c1.61 0 3.09-.59 4.23-1.57l.27.28v.79l5 4.99L20.49 19l-4.99-5zm-6 0C7.01 14 5 11.99 5 9.5S7.01 5 9.5 5 14 7.01 14 9.5 11.99 14 9.5 14z\"/>";
-    private const string EmailIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M20 4H4c-1.1 0-1.99.9-1.99 2L2 18c0 1.1.9 2 2 2h16c1.1 0 2-.9 2-2V6c0-1.1-.9-2-2-2zm0 4l-8 5-8-5V6l8 5 8-5v2z\"/>";
-    private const string MoreVertIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M12 8c1.1 0 2-.9 2-2s-.9-2-2-2-2 .9-2 2 .9 2 2 2zm0 2c-1.1 0-2 .9-2 2s.9 2 2 2 2-.9 2-2-.9-2-2-2zm0 6c-1.1 0-2 .9-2 2s.9 2 2 2 2-.9 2-2-.9-2-2-2z\"/>";
-    private const string ThumbUpIcon = "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M1 21h4V9H1v12zm22-11c0-1.1-.9-2-2-2h-6.31l.95-4.57.03-.32c0-.41-.17-.79-.44-1.06L14.17 1 7.59 7.59C7.22 7.95 7 8.45 7 9v10c0 1.1.9 2 2 2h9c.83 0 1.54-.5 1.84-1.22l3.02-7.05c.09-.23.14-.47.14-.73v-2z\"/>";
-    private static readonly string ThumbDownIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M15 3H6c-.83 0-1.54.5-1.84 1.22l-3.02 7.050c-.09.23-.14.47-.14.73v2c0 1.1.9 2 2 2h6.31l-.95 4.57-.03.32c0 .41.17.79.44 1.06L9.83 23l6.59-6.59c.36-.36.58-.86.58-1.41V5c0-1.1-.9-2-2-2zm4 0v12h4V3h-4z\"/>".Replace("7.050c", "7.05c");
-    private const string CheckIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M9 16.17L4.83 12l-1.42 1.41L9 19 21 7l-1.41-1.41z\"/>";
-
     [Parameter]
     public string Culture { get; set; }
 
@@ -531,7 +524,7 @@ public class PageFeedbacksManagement : CmsKitProMudBlazorComponentBase
         builder.AddComponentParameter(1, "Variant", Variant.Filled);
         builder.AddComponentParameter(2, "Color", Color.Primary);
         builder.AddComponentParameter(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SearchPageFeedbacksAsync));
-        builder.AddComponentParameter(4, "StartIcon", SearchIcon);
+        builder.AddComponentParameter(4, "StartIcon", Icons.Material.Filled.Search);
         builder.AddComponentParameter(5, "FullWidth", true);
         builder.AddAttribute(6, "ChildContent", (RenderFragment)(buttonBuilder => buttonBuilder.AddContent(0, L["Search"].Value)));
         builder.CloseComponent();
@@ -548,7 +541,7 @@ public class PageFeedbacksManagement : CmsKitProMudBlazorComponentBase
             stackBuilder.OpenComponent<MudButton>(0);
             stackBuilder.AddComponentParameter(1, "Variant", Variant.Filled);
             stackBuilder.AddComponentParameter(2, "Color", Color.Primary);
-            stackBuilder.AddComponentParameter(3, "StartIcon", EmailIcon);
+            stackBuilder.AddComponentParameter(3, "StartIcon", Icons.Material.Filled.Email);
             stackBuilder.AddComponentParameter(4, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenSettingsDialogAsync));
             stackBuilder.AddAttribute(5, "ChildContent", (RenderFragment)(buttonBuilder => buttonBuilder.AddContent(0, L["MailSettings"].Value)));
             stackBuilder.CloseComponent();
@@ -613,7 +606,7 @@ public class PageFeedbacksManagement : CmsKitProMudBlazorComponentBase
         RenderCell(rowBuilder, 0, cellBuilder =>
         {
             cellBuilder.OpenComponent<MudMenu>(0);
-            cellBuilder.AddComponentParameter(1, "Icon", MoreVertIcon);
+            cellBuilder.AddComponentParameter(1, "Icon", Icons.Material.Filled.MoreVert);
             cellBuilder.AddComponentParameter(2, "Dense", true);
             cellBuilder.AddComponentParameter(3, "AnchorOrigin", Origin.BottomLeft);
             cellBuilder.AddAttribute(4, "ChildContent", (RenderFragment)(menuBuilder =>
@@ -656,7 +649,7 @@ public class PageFeedbacksManagement : CmsKitProMudBlazorComponentBase
             if (context.IsUseful)
             {
                 cellBuilder.OpenComponent<MudIcon>(0);
-                cellBuilder.AddComponentParameter(1, "Icon", ThumbUpIcon);
+                cellBuilder.AddComponentParameter(1, "Icon", Icons.Material.Filled.ThumbUp);
                 cellBuilder.AddComponentParameter(2, "Color", Color.Primary);
                 cellBuilder.AddComponentParameter(3, "Size", Size.Small);
                 cellBuilder.CloseComponent();
@@ -667,7 +660,7 @@ public class PageFeedbacksManagement : CmsKitProMudBlazorComponentBase
                 // renderer sees a different frame when IsUseful changes rather than a parameter
                 // change on one icon.
                 cellBuilder.OpenComponent<MudIcon>(4);
-                cellBuilder.AddComponentParameter(5, "Icon", ThumbDownIcon);
+                cellBuilder.AddComponentParameter(5, "Icon", Icons.Material.Filled.ThumbDown);
                 cellBuilder.AddComponentParameter(6, "Color", Color.Default);
                 cellBuilder.AddComponentParameter(7, "Size", Size.Small);
                 cellBuilder.AddComponentParameter(8, "Style", "opacity: 0.25");
@@ -680,7 +673,7 @@ public class PageFeedbacksManagement : CmsKitProMudBlazorComponentBase
             if (context.IsHandled)
             {
                 cellBuilder.OpenComponent<MudIcon>(0);
-                cellBuilder.AddComponentParameter(1, "Icon", CheckIcon);
+                cellBuilder.AddComponentParameter(1, "Icon", Icons.Material.Filled.Check);
                 cellBuilder.AddComponentParameter(2, "Color", Color.Success);
                 cellBuilder.AddComponentParameter(3, "Size", Size.Small);
                 cellBuilder.CloseComponent();

@@ -21,9 +21,6 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit
     [Route("/{culture}/Cms/Pages/Update/{Id:guid}")]
     public class PageUpdate : CmsKitProMudBlazorComponentBase
     {
-        private const string InfoIconSvg =
-            "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M12 2C6.48 2 2 6.48 2 12s4.48 10 10 10 10-4.48 10-10S17.52 2 12 2zm1 15h-2v-6h2v6zm0-8h-2V7h2v2z\"/>";
-
         private MudForm _form;
 
         [Parameter]
@@ -162,7 +159,7 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit
             builder.AddAttribute(6, "ChildContent", (RenderFragment)(tooltipBuilder =>
             {
                 tooltipBuilder.OpenComponent<MudIcon>(0);
-                tooltipBuilder.AddAttribute(1, "Icon", InfoIconSvg);
+                tooltipBuilder.AddAttribute(1, "Icon", Icons.Material.Filled.Info);
                 tooltipBuilder.AddAttribute(2, "Size", Size.Small);
                 tooltipBuilder.CloseComponent();
             }));
