@@ -51,7 +51,7 @@ public partial class BlogPostCreate
         BlogPost.Slug = value.Replace(" ", "-");
     }
 
-    protected virtual void OnCoverImageChangedAsync(IBrowserFile? file)
+    protected virtual void OnCoverImageChanged(IBrowserFile? file)
     {
         CoverImage = file;
     }

@@ -128,12 +128,12 @@ public class BlogPostManagement : CmsKitProMudBlazorComponentBase
         await SearchAsync();
     }
 
-    protected virtual void OpenCreatePageAsync()
+    protected virtual void OpenCreatePage()
     {
         NavigationManager.NavigateTo("Cms/BlogPosts/Create");
     }
 
-    protected virtual void OpenEditPageAsync(BlogPostListDto blogPost)
+    protected virtual void OpenEditPage(BlogPostListDto blogPost)
     {
         NavigationManager.NavigateTo($"Cms/BlogPosts/Update/{blogPost.Id}");
     }
@@ -276,7 +276,7 @@ public class BlogPostManagement : CmsKitProMudBlazorComponentBase
                 itemBuilder.OpenComponent<MudButton>(11);
                 itemBuilder.AddComponentParameter(12, "Variant", Variant.Filled);
                 itemBuilder.AddComponentParameter(13, "Color", Color.Primary);
-                itemBuilder.AddComponentParameter(14, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenCreatePageAsync));
+                itemBuilder.AddComponentParameter(14, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenCreatePage));
                 itemBuilder.AddAttribute(15, "ChildContent", (RenderFragment)(textBuilder => textBuilder.AddContent(16, L["NewBlogPost"].Value)));
                 itemBuilder.CloseComponent();
             }));
@@ -462,7 +462,7 @@ public class BlogPostManagement : CmsKitProMudBlazorComponentBase
     {
         if (HasUpdatePermission)
         {
-            AddMenuItem(builder, 150, EventCallback.Factory.Create<MouseEventArgs>(this, () => OpenEditPageAsync(blogPost)), L["Edit"].Value);
+            AddMenuItem(builder, 150, EventCallback.Factory.Create<MouseEventArgs>(this, () => OpenEditPage(blogPost)), L["Edit"].Value);
         }
 
         // Publish is offered for any status except Active, which includes archived posts.

@@ -75,12 +75,12 @@ public partial class BlogPostUpdate
         BlogPost.Slug = value.Replace(" ", "-");
     }
 
-    protected virtual void OnCoverImageChangedAsync(IBrowserFile? file)
+    protected virtual void OnCoverImageChanged(IBrowserFile? file)
     {
         CoverImage = file;
     }
 
-    protected virtual void RemoveCoverImageAsync()
+    protected virtual void RemoveCoverImage()
     {
         if (BlogPost != null)
         {

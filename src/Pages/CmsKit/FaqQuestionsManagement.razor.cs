@@ -66,7 +66,7 @@ public class FaqQuestionsManagement : CmsKitProMudBlazorComponentBase
         HasDeletePermission = await AuthorizationService.IsGrantedAsync("CmsKit.Faq.Delete");
     }
 
-    protected virtual void GoBackAsync()
+    protected virtual void GoBack()
     {
         NavigationManager.NavigateTo("Cms/Faqs");
     }
@@ -368,7 +368,7 @@ public class FaqQuestionsManagement : CmsKitProMudBlazorComponentBase
             buttons.OpenComponent<MudButton>(0);
             buttons.AddComponentParameter(1, "Color", Color.Default);
             buttons.AddComponentParameter(2, "StartIcon", Icons.Material.Filled.ArrowBack);
-            buttons.AddComponentParameter(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, GoBackAsync));
+            buttons.AddComponentParameter(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, GoBack));
             buttons.AddComponentParameter(4, "ChildContent", TextContent(L["GoBack"]));
             buttons.CloseComponent();
 
