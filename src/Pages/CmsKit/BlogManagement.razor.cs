@@ -516,7 +516,7 @@ public class BlogManagement : CmsKitProMudBlazorComponentBase
             actions.OpenComponent<MudMenu>(0);
             actions.AddComponentParameter(1, "Icon", Icons.Material.Filled.MoreVert);
             actions.AddComponentParameter(2, "Dense", true);
-            actions.AddComponentParameter(3, "AnchorOrigin", (Origin?)Origin.BottomLeft);
+            actions.AddComponentParameter(3, "AnchorOrigin", Origin.BottomLeft);
             actions.AddAttribute(4, "ChildContent", (RenderFragment)(menu =>
             {
                 if (HasFeaturePermission)
@@ -561,7 +561,7 @@ public class BlogManagement : CmsKitProMudBlazorComponentBase
     private void BuildCreateDialog(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudDialog>(20);
-        builder.AddComponentParameter(21, "DefaultFocus", (DefaultFocus?)DefaultFocus.FirstChild);
+        builder.AddComponentParameter(21, "DefaultFocus", DefaultFocus.FirstChild);
         builder.AddComponentParameter(22, "Options", new DialogOptions
         {
             BackdropClick = false,
@@ -621,7 +621,7 @@ public class BlogManagement : CmsKitProMudBlazorComponentBase
     private void BuildEditDialog(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudDialog>(30);
-        builder.AddComponentParameter(31, "DefaultFocus", (DefaultFocus?)DefaultFocus.FirstChild);
+        builder.AddComponentParameter(31, "DefaultFocus", DefaultFocus.FirstChild);
         builder.AddComponentParameter(32, "Options", new DialogOptions
         {
             BackdropClick = false,
@@ -681,7 +681,7 @@ public class BlogManagement : CmsKitProMudBlazorComponentBase
     private void BuildFeatureDialog(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudDialog>(40);
-        builder.AddComponentParameter(41, "DefaultFocus", (DefaultFocus?)DefaultFocus.FirstChild);
+        builder.AddComponentParameter(41, "DefaultFocus", DefaultFocus.FirstChild);
         builder.AddComponentParameter(42, "Options", new DialogOptions
         {
             BackdropClick = false,
@@ -711,7 +711,7 @@ public class BlogManagement : CmsKitProMudBlazorComponentBase
                 {
                     content.OpenComponent<MudCheckBox<bool>>(0);
                     content.AddComponentParameter(1, "Color", Color.Primary);
-                    content.AddComponentParameter(2, "UncheckedColor", (Color?)Color.Default);
+                    content.AddComponentParameter(2, "UncheckedColor", Color.Default);
                     // The feature name doubles as the localization key for its label.
                     content.AddComponentParameter(3, "Label", L[feature.FeatureName].Value);
                     content.AddComponentParameter(4, "Value", feature.IsEnabled);
@@ -728,7 +728,7 @@ public class BlogManagement : CmsKitProMudBlazorComponentBase
                     {
                         tooltip.OpenComponent<MudCheckBox<bool>>(0);
                         tooltip.AddComponentParameter(1, "Color", Color.Primary);
-                        tooltip.AddComponentParameter(2, "UncheckedColor", (Color?)Color.Default);
+                        tooltip.AddComponentParameter(2, "UncheckedColor", Color.Default);
                         tooltip.AddComponentParameter(3, "Disabled", true);
                         tooltip.AddComponentParameter(4, "Label", L[feature.FeatureName].Value);
                         tooltip.AddComponentParameter(5, "Value", feature.IsEnabled);
@@ -760,7 +760,7 @@ public class BlogManagement : CmsKitProMudBlazorComponentBase
     private void BuildDeleteDialog(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudDialog>(50);
-        builder.AddComponentParameter(51, "DefaultFocus", (DefaultFocus?)DefaultFocus.FirstChild);
+        builder.AddComponentParameter(51, "DefaultFocus", DefaultFocus.FirstChild);
         builder.AddComponentParameter(52, "Options", new DialogOptions
         {
             BackdropClick = false,
@@ -853,8 +853,7 @@ public class BlogManagement : CmsKitProMudBlazorComponentBase
                     foreach (var blog in DeletingBlog.OtherBlogs)
                     {
                         options.OpenComponent<MudSelectItem<Guid?>>(0);
-                        // Cast to Guid? so the item type matches the MudSelect<Guid?> it sits in.
-                        options.AddComponentParameter(1, "Value", (Guid?)blog.Id);
+                        options.AddComponentParameter(1, "Value", blog.Id);
                         options.AddAttribute(2, "ChildContent", (RenderFragment)(text => text.AddContent(0, blog.Name)));
                         options.CloseComponent();
                     }

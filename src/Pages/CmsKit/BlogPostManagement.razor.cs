@@ -321,7 +321,7 @@ public class BlogPostManagement : CmsKitProMudBlazorComponentBase
                 foreach (var status in BlogPostStatuses)
                 {
                     selectBuilder.OpenComponent<MudSelectItem<BlogPostStatus?>>(42);
-                    selectBuilder.AddComponentParameter(43, "Value", (BlogPostStatus?)status);
+                    selectBuilder.AddComponentParameter(43, "Value", status);
                     // The displayed text is the enum name and is not localized.
                     selectBuilder.AddAttribute(44, "ChildContent", (RenderFragment)(textBuilder => textBuilder.AddContent(45, status.ToString())));
                     selectBuilder.CloseComponent();
@@ -430,7 +430,7 @@ public class BlogPostManagement : CmsKitProMudBlazorComponentBase
             cellBuilder.OpenComponent<MudMenu>(122);
             cellBuilder.AddComponentParameter(123, "Icon", Icons.Material.Filled.MoreVert);
             cellBuilder.AddComponentParameter(124, "Dense", true);
-            cellBuilder.AddComponentParameter(125, "AnchorOrigin", (Origin?)Origin.BottomLeft);
+            cellBuilder.AddComponentParameter(125, "AnchorOrigin", Origin.BottomLeft);
             cellBuilder.AddAttribute(126, "ChildContent", (RenderFragment)(menuBuilder => BuildRowActions(menuBuilder, blogPost)));
             cellBuilder.CloseComponent();
         }));
@@ -449,12 +449,11 @@ public class BlogPostManagement : CmsKitProMudBlazorComponentBase
         builder.CloseComponent();
 
         builder.OpenComponent<MudTd>(136);
-        // Boxed so AddContent receives an object and renders the value's default string form.
-        builder.AddAttribute(137, "ChildContent", (RenderFragment)(cellBuilder => cellBuilder.AddContent(138, (object)blogPost.CreationTime)));
+        builder.AddAttribute(137, "ChildContent", (RenderFragment)(cellBuilder => cellBuilder.AddContent(138, blogPost.CreationTime)));
         builder.CloseComponent();
 
         builder.OpenComponent<MudTd>(139);
-        builder.AddAttribute(140, "ChildContent", (RenderFragment)(cellBuilder => cellBuilder.AddContent(141, (object?)blogPost.Status)));
+        builder.AddAttribute(140, "ChildContent", (RenderFragment)(cellBuilder => cellBuilder.AddContent(141, blogPost.Status)));
         builder.CloseComponent();
     }
 
@@ -505,7 +504,7 @@ public class BlogPostManagement : CmsKitProMudBlazorComponentBase
     {
         builder.OpenComponent<MudDialog>(200);
         // Focus goes to the first child when the dialog opens.
-        builder.AddComponentParameter(201, "DefaultFocus", (DefaultFocus?)DefaultFocus.FirstChild);
+        builder.AddComponentParameter(201, "DefaultFocus", DefaultFocus.FirstChild);
         // Clicking the backdrop does not close the dialog, so it can only be dismissed through its
         // buttons.
         builder.AddComponentParameter(202, "Options", new DialogOptions { BackdropClick = false, MaxWidth = MaxWidth.Small });

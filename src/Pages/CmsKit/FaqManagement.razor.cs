@@ -406,7 +406,7 @@ public class FaqManagement : CmsKitProMudBlazorComponentBase
                     b3.OpenComponent<MudSelectItem<Guid?>>(0);
                     // The null entry means no group filter, so GroupId is sent as null and all
                     // groups are listed.
-                    b3.AddComponentParameter(1, "Value", (Guid?)null);
+                    b3.AddComponentParameter(1, "Value", null);
                     b3.AddComponentParameter(2, "ChildContent", Text(L["All"]));
                     b3.CloseComponent();
 
@@ -416,7 +416,7 @@ public class FaqManagement : CmsKitProMudBlazorComponentBase
                         // the items are matched by position. If Groups is reloaded while the
                         // select is open, items are updated in place rather than recreated.
                         b3.OpenComponent<MudSelectItem<Guid?>>(3);
-                        b3.AddComponentParameter(4, "Value", (Guid?)group.Id);
+                        b3.AddComponentParameter(4, "Value", group.Id);
                         b3.AddComponentParameter(5, "ChildContent", Text(group.Name));
                         b3.CloseComponent();
                     }
@@ -523,7 +523,7 @@ public class FaqManagement : CmsKitProMudBlazorComponentBase
         builder.OpenComponent<MudMenu>(0);
         builder.AddComponentParameter(1, "Icon", Icons.Material.Filled.MoreVert);
         builder.AddComponentParameter(2, "Dense", true);
-        builder.AddComponentParameter(3, "AnchorOrigin", (Origin?)Origin.BottomLeft);
+        builder.AddComponentParameter(3, "AnchorOrigin", Origin.BottomLeft);
         builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(b =>
         {
             // Managing questions is offered only with the update right. Copying the widget code
@@ -573,7 +573,7 @@ public class FaqManagement : CmsKitProMudBlazorComponentBase
         // sequences starting at 0, while the caller's 11, 12 and 13 keep them apart.
         builder.OpenRegion(sequence);
         builder.OpenComponent<MudDialog>(0);
-        builder.AddComponentParameter(1, "DefaultFocus", (DefaultFocus?)DefaultFocus.FirstChild);
+        builder.AddComponentParameter(1, "DefaultFocus", DefaultFocus.FirstChild);
         // Clicking the backdrop never closes a dialog. Only the form dialogs use full width and
         // explicitly allow closing with Escape.
         builder.AddComponentParameter(2, "Options", fullWidth

@@ -301,8 +301,8 @@ public class FaqQuestionsManagement : CmsKitProMudBlazorComponentBase
 
         builder.OpenComponent<MudStack>(2);
         builder.AddComponentParameter(3, "Row", true);
-        builder.AddComponentParameter(4, "Justify", (Justify?)Justify.SpaceBetween);
-        builder.AddComponentParameter(5, "AlignItems", (AlignItems?)AlignItems.Center);
+        builder.AddComponentParameter(4, "Justify", Justify.SpaceBetween);
+        builder.AddComponentParameter(5, "AlignItems", AlignItems.Center);
         builder.AddComponentParameter(6, "Class", "mt-4 mb-2");
         builder.AddComponentParameter(7, "ChildContent", (RenderFragment)BuildToolbar);
         builder.CloseComponent();
@@ -461,7 +461,7 @@ public class FaqQuestionsManagement : CmsKitProMudBlazorComponentBase
         builder.OpenComponent<MudMenu>(0);
         builder.AddComponentParameter(1, "Icon", Icons.Material.Filled.MoreVert);
         builder.AddComponentParameter(2, "Dense", true);
-        builder.AddComponentParameter(3, "AnchorOrigin", (Origin?)Origin.BottomLeft);
+        builder.AddComponentParameter(3, "AnchorOrigin", Origin.BottomLeft);
         builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(menu =>
         {
             // Moving up and down changes the stored order, so those actions share the update
@@ -553,7 +553,7 @@ public class FaqQuestionsManagement : CmsKitProMudBlazorComponentBase
     {
         builder.OpenRegion(sequence);
         builder.OpenComponent<MudDialog>(0);
-        builder.AddComponentParameter(1, "DefaultFocus", (DefaultFocus?)DefaultFocus.FirstChild);
+        builder.AddComponentParameter(1, "DefaultFocus", DefaultFocus.FirstChild);
         // Clicking the backdrop does not close the dialog. It closes only through the Cancel or
         // confirm buttons, which also reset their state.
         builder.AddComponentParameter(2, "Options", new DialogOptions
