@@ -46,10 +46,9 @@ public partial class BlogPostUpdate
         
         // Preview URL points at the media endpoint by id; it is not refreshed after a new file is
         // picked.
-        var coverImage = BlogPost.CoverImageMediaId.HasValue 
+        CoverImageUrl = BlogPost.CoverImageMediaId.HasValue 
             ? $"/api/cms-kit/media/{BlogPost.CoverImageMediaId}" 
             : null;
-        CoverImageUrl = coverImage;
     }
     
     protected virtual void OnTitleChanged(string value)

@@ -53,7 +53,7 @@ public class PageCreate : CmsKitProMudBlazorComponentBase
             await PageAdminAppService.CreateAsync(Page);
             // Relative path, resolved against the base URI, so the culture segment from the route
             // is not carried over.
-            NavigationManager.NavigateTo($"Cms/Pages");
+            NavigationManager.NavigateTo("Cms/Pages");
         }
         catch (Exception ex)
         {

@@ -106,7 +106,7 @@ public partial class PageManagement : CmsKitProMudBlazorComponentBase
 
     protected virtual Task OpenCreatePageAsync()
     {
-        NavigationManager.NavigateTo($"Cms/Pages/Create");
+        NavigationManager.NavigateTo("Cms/Pages/Create");
         return Task.CompletedTask;
     }
 

@@ -37,10 +37,6 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit
 
         protected UpdatePageInputDto EditingPage { get; set; }
 
-        public PageUpdate()
-        {
-        }
-
         protected override async Task OnInitializedAsync()
         {
             await GetEditingPageAsync();
@@ -134,7 +130,7 @@ namespace Ixtetor.CmsKit.Pro.Admin.Blazor.MudBlazor.Pages.CmsKit
                     actionsBuilder.AddAttribute(2, "Variant", Variant.Filled);
                     // The callback is bound to this component so it re-renders after the save
                     // attempt, e.g. to show validation messages.
-                    actionsBuilder.AddAttribute(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(UpdatePageAsync)));
+                    actionsBuilder.AddAttribute(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, UpdatePageAsync));
                     actionsBuilder.AddAttribute(4, "ChildContent", (RenderFragment)(buttonBuilder =>
                     {
                         // L comes from the base component; the text is resolved on every render.
