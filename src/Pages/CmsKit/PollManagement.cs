@@ -441,9 +441,9 @@ public partial class PollManagement : CmsKitProMudBlazorComponentBase
     /// </summary>
     protected virtual async Task RemoveOptionAsync(PollOptionDto option)
     {
-        foreach (var poll in PollOptions.Where(x => x.Order > option.Order))
+        foreach (var pollOption in PollOptions.Where(x => x.Order > option.Order))
         {
-            poll.Order--;
+            pollOption.Order--;
         }
 
         PollOptions.Remove(option);
